@@ -96,10 +96,13 @@ namespace NavAdvancedImage
         // Load an image
         public void LoadImage(string filename)
         {
-            // The previous image is disposed before loading the next one so its file lock is
-            // released.
+            // The previous image is disposed and cleared before loading the next one so its file
+            // lock is released and a failed load leaves no disposed image in the box.
             if (pictureBox.Image != null)
+            {
                 pictureBox.Image.Dispose();
+                pictureBox.Image = null;
+            }
             pictureBox.Image = Image.FromFile(filename);
 
         }

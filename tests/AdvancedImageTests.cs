@@ -58,6 +58,7 @@ namespace NavAdvancedImage.Tests
             Assert.Throws<ArgumentException>(() => first.Width);
 
             Assert.Throws<FileNotFoundException>(() => LoadImage("missing.png"));
+            Assert.Null(pictureBox.Image);
         }
 
         [Fact]
