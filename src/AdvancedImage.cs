@@ -51,13 +51,13 @@ namespace NavAdvancedImage
 
         protected static PictureBox pictureBox;
         protected static uint uNavisionHandle;
-        private static MyNativeWindow mnw;
+        private static HostWindow hostWindow;
         protected static int SizeModeVal;
         private static float AspectRatio;
 
-        private class MyNativeWindow : NativeWindow
+        private class HostWindow : NativeWindow
         {
-            public MyNativeWindow(Control control)
+            public HostWindow(Control control)
             {
                 // This subclasses the host window itself and not the picture box, so the component
                 // sees the host's WM_SIZE and WM_DESTROY. The control argument is not used.
@@ -89,7 +89,7 @@ namespace NavAdvancedImage
             // embed in the Navision form
             SetParent((uint)(int)pictureBox.Handle, uNavisionHandle);
             ResizeEmbeddedControl();
-            mnw = new MyNativeWindow(pictureBox);
+            hostWindow = new HostWindow(pictureBox);
             pictureBox.Show();
         }
 

@@ -124,7 +124,7 @@ namespace NavAdvancedImage.Tests
             LoadImage(SaveBitmap(30, 20));
             Image image = pictureBox.Image;
             // Mono gives WM_DESTROY to the form alone, so the subclass gets it here directly.
-            object subclass = typeof(AdvancedImage).GetField("mnw", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            object subclass = typeof(AdvancedImage).GetField("hostWindow", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             subclass.GetType().GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(subclass, new object[] { Message.Create(host.Handle, WM_DESTROY, IntPtr.Zero, IntPtr.Zero) });
             Assert.Throws<ArgumentException>(() => image.Width);
